@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using TagLib;
 
 namespace DragonflyFileSorter
@@ -372,7 +373,17 @@ namespace DragonflyFileSorter
                     }
                 case AdvancedFunctions.FindDateTime:
                     {
-                        return "";
+                        // The first run of numbers split by "-", "_", ".", "/" or a space that
+                        // reads as a date, e.g. "Invoice 2019-03-14" gives the 14th of March 2019.
+                        foreach (Match match in Regex.Matches(Path.GetFileNameWithoutExtension(filePath), @"\d{1,4}[-_./ ]\d{1,2}[-_./ ]\d{1,4}"))
+                        {
+                            DateTime dt;
+                            if (DateTime.TryParse(match.Value.Replace('_', '-'), out dt))
+                            {
+                                return dt.ToShortDateString().Replace("/", "-");
+                            }
+                        }
+                        return ":Error: A date could not be found in this file name";
                     }
                 default:
                     return "";

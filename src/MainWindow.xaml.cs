@@ -1,4 +1,3 @@
-using DragonflyFileSorter.Properties;
 using Hardcodet.Wpf.TaskbarNotification;
 using MahApps.Metro.Controls.Dialogs;
 using Microsoft.Win32;
@@ -46,6 +45,7 @@ namespace DragonflyFileSorter
 
         public MainWindow()
         {
+            InitializeComponent();
             // Sort and JsonHelper are given this window before settings are loaded.
             // CheckRegistered runs before ScheduledSort is built, so the scheduler sees the
             // licence state.
@@ -128,7 +128,7 @@ namespace DragonflyFileSorter
         private void Worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             // Invoke blocks until the header has been changed.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new System.Action(() =>
             {
                 ContextSort.Header = "Sort";
             }));
@@ -361,7 +361,7 @@ namespace DragonflyFileSorter
             scheduleSort.countBackgroundWorker.Dispose();
             scheduleSort.newFilesTimer.Stop();
             scheduleSort.newFilesTimer.Dispose();
-            scheduleSort.scheduler.Shutdown();
+            scheduleSort.scheduler.Shutdown().GetAwaiter().GetResult();
             scheduleSort = new ScheduledSort(this);
         }
 

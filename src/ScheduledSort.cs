@@ -16,7 +16,7 @@ namespace DragonflyFileSorter
         public BackgroundWorker countBackgroundWorker;
 
         public BackgroundWorker scheduledSortWorker = new BackgroundWorker();
-        public IScheduler scheduler = StdSchedulerFactory.GetDefaultScheduler();
+        public IScheduler scheduler = StdSchedulerFactory.GetDefaultScheduler().GetAwaiter().GetResult();
 
         private MainWindow wnd;
 
@@ -48,7 +48,7 @@ namespace DragonflyFileSorter
 
             if (wnd.Settings.ScheduleSort)
             {
-                scheduler.Start();
+                scheduler.Start().GetAwaiter().GetResult();
 
                 IJobDetail job = JobBuilder.Create<StartScheduledSortJob>()
                     .WithIdentity("job1", "group1")
@@ -127,7 +127,7 @@ namespace DragonflyFileSorter
                 }
 
                 // Tell quartz to schedule the job using our trigger
-                scheduler.ScheduleJob(job, trigger);
+                scheduler.ScheduleJob(job, trigger).GetAwaiter().GetResult();
             }
         }
 
@@ -160,7 +160,7 @@ namespace DragonflyFileSorter
                 if (!Sort.Worker.IsBusy)
                 {
                     wnd.NotifyIcon.ShowBalloonTip("Dragonfly File Sorter", "Sort has started", BalloonIcon.None);
-                    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate
+                    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Action(delegate
                     {
                         wnd.currentWinRuleList.btnSort.Content = "Cancel";
                         wnd.ContextSort.Header = "Cancel Sort";

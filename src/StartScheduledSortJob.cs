@@ -1,6 +1,7 @@
 using Hardcodet.Wpf.TaskbarNotification;
 using Quartz;
 using System;
+using System.Threading.Tasks;
 using System.Windows;
 
 namespace DragonflyFileSorter
@@ -8,7 +9,7 @@ namespace DragonflyFileSorter
     class StartScheduledSortJob : IJob
     {
         MainWindow wnd;
-        public void Execute(IJobExecutionContext context)
+        public Task Execute(IJobExecutionContext context)
         {
             var jobData = context.JobDetail.JobDataMap;
 
@@ -16,14 +17,14 @@ namespace DragonflyFileSorter
 
             if (wnd == null || wnd.Registered == false)
             {
-                return;
+                return Task.CompletedTask;
             }
 
             if (!Sort.Worker.IsBusy)
             {
                 // If it's not busy then run the sortworker
                 wnd.NotifyIcon.ShowBalloonTip("Dragonfly File Sorter", "Sort has started", BalloonIcon.None);
-                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(delegate
+                Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Action(delegate
                 {
                     wnd.currentWinRuleList.btnSort.Content = "Cancel";
                     wnd.ContextSort.Header = "Cancel Sort";
@@ -32,6 +33,7 @@ namespace DragonflyFileSorter
 
                 Sort.Worker.RunWorkerAsync(false);
             }
+            return Task.CompletedTask;
         }
     }
 }
