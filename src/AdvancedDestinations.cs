@@ -94,8 +94,6 @@ namespace DragonflyFileSorter
             {
                 folderName = folderName.Substring(0, folderName.Length - 1);
             }
-            var folderNameSplit = folderName.Split('\\');
-            var folder = folderNameSplit[folderName.Split('\\').Length - 1];
 
             //Remove
             char[] invalid = Path.GetInvalidPathChars();
@@ -104,6 +102,9 @@ namespace DragonflyFileSorter
             {
                 folderName = folderName.Replace(character.ToString(), "");
             }
+
+            var folderNameSplit = folderName.Split('\\');
+            var folder = folderNameSplit[folderName.Split('\\').Length - 1];
 
             folderName = folderName.Replace(folder, removeIllegalFileCharacters(folder));
 
@@ -221,7 +222,7 @@ namespace DragonflyFileSorter
                     {
                         // Counts the files directly in the same folder as the file, including the
                         // file itself.
-                        int fileCount = Directory.EnumerateFiles(Path.GetFullPath(filePath).Replace(Path.GetFileName(filePath), ""), "*", SearchOption.TopDirectoryOnly).Select(file => file).Count();
+                        int fileCount = Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(filePath)), "*", SearchOption.TopDirectoryOnly).Select(file => file).Count();
 
                         return fileCount.ToString();
                     }
@@ -361,7 +362,8 @@ namespace DragonflyFileSorter
                     }
                 case AdvancedFunctions.MinusN:
                     {
-                        return Path.GetFileNameWithoutExtension(filePath).Substring(Path.GetFileNameWithoutExtension(filePath).Length - properties, 1);
+                        // properties counts from the last character, as it counts from the first for N.
+                        return Path.GetFileNameWithoutExtension(filePath).Substring(Path.GetFileNameWithoutExtension(filePath).Length - 1 - properties, 1);
                     }
                 case AdvancedFunctions.LessThanN:
                     {

@@ -72,9 +72,12 @@ namespace DragonflyFileSorter
                     {
                         // The new file is written before the old one is deleted, so a failed write
                         // still leaves the old rule on disk.
-                        using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
+                        lock (_sbSync)
                         {
-                            file.Write(JsonConvert.SerializeObject(ruleSet));
+                            using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
+                            {
+                                file.Write(JsonConvert.SerializeObject(ruleSet));
+                            }
                         }
 
                         //Delete original file
@@ -91,9 +94,12 @@ namespace DragonflyFileSorter
                 else
                 {
                     // The name is unchanged, so the existing file is overwritten in place.
-                    using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
+                    lock (_sbSync)
                     {
-                        file.Write(JsonConvert.SerializeObject(ruleSet));
+                        using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
+                        {
+                            file.Write(JsonConvert.SerializeObject(ruleSet));
+                        }
                     }
                 }
 
@@ -109,13 +115,13 @@ namespace DragonflyFileSorter
 
         /// <summary>
         /// Returns a name without an extension. It tries "name (1)" up to "name (998)" by checking
-        /// for .rule files in saveLocation.
+        /// for files with that extension in the given folder of saveLocation.
         /// </summary>
-        private static string saveOverExistingFile(string fileName)
+        private static string saveOverExistingFile(string fileName, string folder = "", string extension = ".rule")
         {
             for (int i = 1; i < 999; i++)
             {
-                if (!File.Exists(saveLocation + fileName + " (" + i + ").rule"))
+                if (!File.Exists(saveLocation + folder + fileName + " (" + i + ")" + extension))
                 {
                     return fileName + " (" + i + ")";
                 }
@@ -123,7 +129,7 @@ namespace DragonflyFileSorter
 
             // Used only when all 998 numbered names are taken, in which case the current short
             // date is appended instead.
-            return fileName + " " + DateTime.Now.ToShortDateString().Replace("\\", "-");
+            return fileName + " " + DateTime.Now.ToShortDateString().Replace("/", "-");
         }
 
         /// <summary>
@@ -426,7 +432,7 @@ namespace DragonflyFileSorter
                 {
                     // An existing log with this name is kept, and the new one gets the next free
                     // numbered name.
-                    var newLogName = saveOverExistingFile(logName);
+                    var newLogName = saveOverExistingFile(logName, "Logs\\", ".log");
 
                     lock (_sbSync)
                     {
@@ -531,9 +537,11 @@ namespace DragonflyFileSorter
                         ExcludedPaths = new List<string>()
                     };
                     //Set run on startup in Registry
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    // A value under this Run key makes Windows launch the program at login.
-                    rk.SetValue("Dragonfly File Sorter", Assembly.GetExecutingAssembly().CodeBase);
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        // A value under this Run key makes Windows launch the program at login.
+                        rk.SetValue("Dragonfly File Sorter", Assembly.GetExecutingAssembly().CodeBase);
+                    }
                 }
                 else
                 {
@@ -565,8 +573,10 @@ namespace DragonflyFileSorter
                 try
                 {
                     //Set run on startup in Registry
-                    RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                    rk.SetValue("Dragonfly File Sorter", Assembly.GetExecutingAssembly().CodeBase);
+                    using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                    {
+                        rk.SetValue("Dragonfly File Sorter", Assembly.GetExecutingAssembly().CodeBase);
+                    }
                 }
                 catch (Exception)
                 { }

@@ -4,6 +4,7 @@ using Microsoft.Win32;
 using System;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -472,9 +473,9 @@ namespace DragonflyFileSorter
             else
             {
                 // The client version is built as "Major.Minor" and parsed as a decimal. Version
-                // 1.10 therefore parses to 1.1 and compares equal to 1.1. Parsing uses the current
-                // culture.
-                decimal clientVersion = decimal.Parse(Assembly.GetExecutingAssembly().GetName().Version.Major + "." + Assembly.GetExecutingAssembly().GetName().Version.Minor);
+                // 1.10 therefore parses to 1.1 and compares equal to 1.1. Parsing uses the
+                // invariant culture, whose decimal separator is the dot.
+                decimal clientVersion = decimal.Parse(Assembly.GetExecutingAssembly().GetName().Version.Major + "." + Assembly.GetExecutingAssembly().GetName().Version.Minor, CultureInfo.InvariantCulture);
                 if (clientVersion < serverVersion)
                 {
 
@@ -486,7 +487,7 @@ namespace DragonflyFileSorter
                             Sort.Worker.CancelAsync();
                             NotifyIcon.ShowBalloonTip("Dragonfly File Sorter", "Sort has been cancelled", BalloonIcon.None);
                         }
-                        update.DownloadUpdate(this, serverVersion.ToString());
+                        update.DownloadUpdate(this, serverVersion.ToString(CultureInfo.InvariantCulture));
                     }
 
                 }
@@ -510,7 +511,7 @@ namespace DragonflyFileSorter
                 decimal serverVersion = update.CheckUpdate(this);
                 if (serverVersion != -1)
                 {
-                    decimal clientVersion = decimal.Parse(Assembly.GetExecutingAssembly().GetName().Version.Major + "." + Assembly.GetExecutingAssembly().GetName().Version.Minor);
+                    decimal clientVersion = decimal.Parse(Assembly.GetExecutingAssembly().GetName().Version.Major + "." + Assembly.GetExecutingAssembly().GetName().Version.Minor, CultureInfo.InvariantCulture);
 
                     if (clientVersion < serverVersion)
                     {
@@ -522,7 +523,7 @@ namespace DragonflyFileSorter
                                 Sort.Worker.CancelAsync();
                                 NotifyIcon.ShowBalloonTip("Dragonfly File Sorter", "Sort has been cancelled", BalloonIcon.None);
                             }
-                            update.DownloadUpdate(this, serverVersion.ToString());
+                            update.DownloadUpdate(this, serverVersion.ToString(CultureInfo.InvariantCulture));
                         }
                     }
                 }
@@ -552,8 +553,10 @@ namespace DragonflyFileSorter
                 {
                     try
                     {
-                        var reg = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                        reg.SetValue("Dragonfly File Sorter", "\"" + (System.Reflection.Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", "").Replace("/", @"\")) + "\"");
+                        using (var reg = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                        {
+                            reg.SetValue("Dragonfly File Sorter", "\"" + (System.Reflection.Assembly.GetExecutingAssembly().CodeBase.Replace("file:///", "").Replace("/", @"\")) + "\"");
+                        }
                     }
                     catch (Exception)
                     {
@@ -567,9 +570,11 @@ namespace DragonflyFileSorter
                 {
                     try
                     {
-                        var reg = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                        // Passing false means a value that is already missing does not throw.
-                        reg.DeleteValue("Dragonfly File Sorter", false);
+                        using (var reg = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                        {
+                            // Passing false means a value that is already missing does not throw.
+                            reg.DeleteValue("Dragonfly File Sorter", false);
+                        }
                     }
                     catch (Exception)
                     {

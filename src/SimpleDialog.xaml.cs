@@ -9,6 +9,7 @@ namespace DragonflyFileSorter {
         // Constructor
         // ////////////////////////////////////////////////////////////////////
         public SimpleDialog() {
+            InitializeComponent();
             // The refresh waits for Loaded so the dialog's own DataContext is in place first.
             this.Loaded += SimpleDialog_Loaded;
         } //End Constructor

@@ -275,8 +275,8 @@ namespace DragonflyFileSorter
                                     {
                                         // In preview the raw template is logged and writeLog
                                         // expands it itself, so nothing is created, moved or
-                                        // deleted.
-                                        writeLog(foundFileName, destinationRule.Action, destinationRule.Destination, true, ruleIncrement, ruleSet);
+                                        // deleted; it returns the advanced increment.
+                                        ruleIncrement = writeLog(foundFileName, destinationRule.Action, destinationRule.Destination, true, ruleIncrement, ruleSet);
 
                                         ruleSet.RuleIncrement = ruleIncrement;
                                     }
@@ -449,9 +449,10 @@ namespace DragonflyFileSorter
         /// </summary>
         private static void deleteEmptyFolders(string folderPath, System.IO.SearchOption subDirectories)
         {
-            // With AllDirectories the list is taken once up front, so a parent that becomes empty
-            // only after its empty children are deleted is not removed in this pass.
-            string[] dirs = System.IO.Directory.GetDirectories(folderPath, "*", subDirectories);
+            // With AllDirectories the subfolders are the ones FullDirList listed, which leaves out
+            // excluded and unreadable subtrees; the list is taken up front, so a parent that
+            // becomes empty only after its empty children are deleted is not removed in this pass.
+            string[] dirs = subDirectories == System.IO.SearchOption.AllDirectories ? folders.Select(folder => folder.FullName).ToArray() : System.IO.Directory.GetDirectories(folderPath, "*", subDirectories);
 
             long previewIncrement = 0;
 
@@ -507,7 +508,7 @@ namespace DragonflyFileSorter
 
         /// <summary>
         /// Fills the shared files and folders lists by walking dir; it appends without clearing, so
-        /// callers must clear the lists first.
+        /// callers must clear the lists first. Excluded folders are taken out of folders again.
         /// </summary>
         private static void FullDirList(DirectoryInfo dir, string searchPattern, System.IO.SearchOption searchOption)
         {
@@ -524,6 +525,7 @@ namespace DragonflyFileSorter
             {
                 if (dir.FullName.ToLower().Contains(windowsDirectoryPath.ToLower()))
                 {
+                    folders.Remove(dir);
                     return;
                 }
             }
@@ -536,6 +538,7 @@ namespace DragonflyFileSorter
                 {
                     if (dir.FullName.ToLower().Contains(excludedPath.ToLower()))
                     {
+                        folders.Remove(dir);
                         return;
                     }
                 }
@@ -592,11 +595,10 @@ namespace DragonflyFileSorter
                 advancedDestination = advancedDestination.Substring(0, advancedDestination.Length - 1);
             }
 
-            // An expanded destination carrying the error marker is counted as an error and the
-            // file is left where it is.
+            // An expanded destination carrying the error marker leaves the file where it is;
+            // writeLog counts the error.
             if (advancedDestination.StartsWith(":Error:"))
             {
-                errorCount++;
                 return filePath;
             }
 
@@ -724,11 +726,9 @@ namespace DragonflyFileSorter
                     return filePath;
 
                 case Action.RenameContaining:
-                    // The new folder path is built by string replacement of the folder's name, so
-                    // every occurrence of that name in the parent path is replaced too, e.g.
-                    // "C:\b\b\x.txt" renamed to "c" gives "C:\c\c".
-                    FileSystem.MoveDirectory(Path.GetDirectoryName(filePath), Path.GetDirectoryName(filePath).Replace(Path.GetFileName(Path.GetDirectoryName(filePath)), advancedDestination), ruleSet.OverwriteExistingFiles);
-                    return Path.GetDirectoryName(filePath).Replace(Path.GetFileName(Path.GetDirectoryName(filePath)), advancedDestination) + @"\" + fileName;
+                    // The folder keeps its parent, e.g. "C:\b\b\x.txt" renamed to "c" gives "C:\b\c".
+                    FileSystem.MoveDirectory(Path.GetDirectoryName(filePath), Path.GetDirectoryName(Path.GetDirectoryName(filePath)) + @"\" + advancedDestination, ruleSet.OverwriteExistingFiles);
+                    return Path.GetDirectoryName(Path.GetDirectoryName(filePath)) + @"\" + advancedDestination + @"\" + fileName;
             }
             // Returned only for an action value not handled above.
             return "";
@@ -742,15 +742,20 @@ namespace DragonflyFileSorter
         /// <param name="destination">Destination of the file action</param>
         /// <param name="preview">Whether the sort is in preview mode</param>
         /// <param name="ruleSet">Current rule set being sorted</param>
-        private static void writeLog(string filePath, Action action, string destination, bool preview, long ruleIncrement, RuleSet ruleSet)
+        /// <returns>The rule increment, advanced by a preview's expansion</returns>
+        private static long writeLog(string filePath, Action action, string destination, bool preview, long ruleIncrement, RuleSet ruleSet)
         {
             try
             {
-                // When logging is disabled only real-run lines are dropped; preview lines are
-                // still kept.
+                // When logging is disabled only real-run lines are dropped, though their errors
+                // are still counted; preview lines are still kept.
                 if (wnd.Settings.DisableLogging && !preview)
                 {
-                    return;
+                    if (destination.StartsWith(":Error:"))
+                    {
+                        errorCount++;
+                    }
+                    return ruleIncrement;
                 }
 
                 string fileName = System.IO.Path.GetFileName(filePath);
@@ -759,8 +764,8 @@ namespace DragonflyFileSorter
 
                 if (preview)
                 {
-                    // In preview the template is expanded here, advancing only the local copy of
-                    // the increment, so each preview line shows the value the real run would use.
+                    // In preview the template is expanded here, advancing the increment that is
+                    // returned, so each preview line shows the value the real run would use.
                     advancedDestination = AdvancedDestinations.ReplaceAdvancedDestinations(destination, filePath, ref ruleIncrement, wnd);
                 }
                 else
@@ -797,6 +802,12 @@ namespace DragonflyFileSorter
                 }
                 else
                 {
+                    // doAction strips illegal characters from a folder it has to create, so the
+                    // log names that folder.
+                    if ((action == Action.Copy || action == Action.Move || action == Action.CopyContaining || action == Action.MoveContaining) && !System.IO.Directory.Exists(advancedDestination))
+                    {
+                        advancedDestination = AdvancedDestinations.removeIllegalFolderCharacters(advancedDestination);
+                    }
                     switch (action)
                     {
                         case Action.Copy:
@@ -836,7 +847,7 @@ namespace DragonflyFileSorter
                             previewLog.Add("" + action + ": " + System.IO.Path.GetDirectoryName(filePath));
                             break;
                         case Action.RenameContaining:
-                            previewLog.Add("" + action + ": " + System.IO.Path.GetDirectoryName(filePath) + " - :to: - " + System.IO.Path.GetDirectoryName(filePath).Replace(System.IO.Path.GetFileName(Path.GetDirectoryName(filePath)), advancedDestination));
+                            previewLog.Add("" + action + ": " + System.IO.Path.GetDirectoryName(filePath) + " - :to: - " + System.IO.Path.GetDirectoryName(Path.GetDirectoryName(filePath)) + @"\" + advancedDestination);
                             break;
                         default:
                             // Reached only for an action value not listed above; the line has no
@@ -846,9 +857,12 @@ namespace DragonflyFileSorter
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                previewLog.Add("" + action + ": " + filePath + " - :Error: " + ex.Message);
+                errorCount++;
             }
+            return ruleIncrement;
         }
 
         /// <summary>

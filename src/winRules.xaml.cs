@@ -1130,7 +1130,7 @@ namespace DragonflyFileSorter
 
                                 case PropertyOptions.mb:
                                     if (Int64.Parse(property) > (Int64.MaxValue / 1048576)) //8,796,093,022,207
-                                        property = Convert.ToString(Int64.MaxValue / 1073741824);
+                                        property = Convert.ToString(Int64.MaxValue / 1048576);
                                     property = Convert.ToString(Int64.Parse(property) * 1048576);
                                     break;
 
@@ -1418,10 +1418,11 @@ namespace DragonflyFileSorter
 
                             // TryParse leaves 0 on failure, so both text that is not a number and
                             // an entered 0 are rejected, e.g. "abc" and "0" fail while "12"
-                            // passes.
+                            // passes. The save reads a file size as a whole number, so it takes
+                            // digits only, e.g. "1.5" and "1,000" fail.
                             decimal decimalValue = 0;
                             Decimal.TryParse(textbox.Text, out decimalValue);
-                            if (decimalValue == 0)
+                            if (decimalValue == 0 || (operation == Operation.FileSize && !textbox.Text.All(c => c >= '0' && c <= '9')))
                             {                        
                                 textbox.ToolTip = createTooltip(textbox, "Please ensure a valid number is entered in this field");
                                 return false;
@@ -1541,7 +1542,7 @@ namespace DragonflyFileSorter
 
             Uri pathUri;
             Boolean isValidUri = Uri.TryCreate(pathString, UriKind.Absolute, out pathUri);
-            return isValidUri && pathUri != null && pathUri.IsLoopback; 
+            return isValidUri && pathUri != null && pathUri.IsFile; 
 
         }
 

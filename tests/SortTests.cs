@@ -81,12 +81,15 @@ namespace DragonflyFileSorter
             file("bin\\b.txt");
             file("crate\\c.txt");
             file("notes\\d.txt");
+            file("photos\\photos\\e.txt");
             save(ruleSet("copy then rename", "in", null, action(Action.Copy, "out"), action(Action.Rename, "renamed")));
             save(ruleSet("delete", "bin", null, action(Action.Delete)));
             save(ruleSet("delete folder", "crate", null, action(Action.DeleteContaining)));
             RuleSet replace = ruleSet("replace extension", "notes", null, action(Action.Rename, "d.md"));
             replace.ReplaceExtensions = true;
             save(replace);
+            // Only the containing folder is renamed, not its parent of the same name.
+            save(ruleSet("rename folder", "photos\\photos", null, new DestinationRule { Action = Action.RenameContaining, Destination = "pics" }));
 
             run(false);
 
@@ -95,7 +98,8 @@ namespace DragonflyFileSorter
             Assert.Empty(names("bin"));
             Assert.False(Directory.Exists(root + "\\crate"));
             Assert.Equal(new[] { "d.md" }, names("notes"));
-            Assert.Equal(4, Sort.FileCount);
+            Assert.Equal(new[] { "e.txt" }, names("photos\\pics"));
+            Assert.Equal(5, Sort.FileCount);
             Assert.Equal(0, Sort.ErrorCount);
         }
 
@@ -148,6 +152,17 @@ namespace DragonflyFileSorter
 
             Assert.False(Directory.Exists(root + "\\in\\empty"));
             Assert.True(File.Exists(root + "\\in\\full\\a.txt"));
+
+            // With sub-folders, nested empty folders go too, but not those in an excluded path.
+            Directory.CreateDirectory(root + "\\in\\full\\nested");
+            Directory.CreateDirectory(root + "\\in\\skip");
+            wnd.Settings.ExcludedPaths.Add("SKIP");
+            set.FolderRules[0].SubDirectory = true;
+            save(set);
+            run(false);
+
+            Assert.False(Directory.Exists(root + "\\in\\full\\nested"));
+            Assert.True(Directory.Exists(root + "\\in\\skip"));
         }
 
         [Fact]
@@ -163,6 +178,11 @@ namespace DragonflyFileSorter
             Assert.Equal(1, Sort.ErrorCount);
             Assert.Equal(1, new FileInfo(existing).Length);
             Assert.Contains(JsonHelper.LoadLog(Assert.Single(logs())), line => line.Contains(":Error:"));
+
+            // Errors are counted with logging off too.
+            wnd.Settings.DisableLogging = true;
+            run(false);
+            Assert.Equal(1, Sort.ErrorCount);
 
             set.OverwriteExistingFiles = true;
             save(set);

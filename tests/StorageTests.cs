@@ -38,12 +38,13 @@ namespace DragonflyFileSorter
             JsonHelper.SaveLog("1/2/2026 10:30:00", new List<string> { "Move: a - :to: - b" }, "1.5", false);
             JsonHelper.SaveLog("1/2/2026 10:30:00", new List<string>(), "2", false);
             JsonHelper.SaveLog("1/2/2026 10:30:00", new List<string>(), "3", true);
+            JsonHelper.SaveLog("1/2/2026 10:30:00", new List<string>(), "4", false);
 
-            Assert.Equal(new[] { "1-2-2026 10-30-00", "1-2-2026 10-30-00 (1)", "1-2-2026 10-30-00 Preview" }, logs());
+            Assert.Equal(new[] { "1-2-2026 10-30-00", "1-2-2026 10-30-00 (1)", "1-2-2026 10-30-00 (2)", "1-2-2026 10-30-00 Preview" }, logs());
             Assert.Equal(new[] { "1.5", "Move: a - :to: - b" }, JsonHelper.LoadLog("1-2-2026 10-30-00"));
 
             JsonHelper.DeleteLog("1-2-2026 10-30-00 (1)");
-            Assert.Equal(new[] { "1-2-2026 10-30-00", "1-2-2026 10-30-00 Preview" }, logs());
+            Assert.Equal(new[] { "1-2-2026 10-30-00", "1-2-2026 10-30-00 (2)", "1-2-2026 10-30-00 Preview" }, logs());
         }
 
         [Fact]

@@ -13,6 +13,7 @@ namespace Controls
         /// </summary>
         public MessageBoxControl()
         {
+            InitializeComponent();
         }
     }
 }
