@@ -18,9 +18,9 @@ namespace DragonflyFileSorter
     static class Sort
     {
         /// <summary>
-        /// List of folder rules
+        /// The rule sets of the current run
         /// </summary>
-        private static RuleSets folderRulesList;
+        private static RuleSets loadedRuleSets;
 
         /// <summary>
         /// List of seen preview items
@@ -161,9 +161,9 @@ namespace DragonflyFileSorter
                         files.Clear();
                         folders.Clear();
 
-                        System.IO.SearchOption src = folderRule.SubDirectory ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
+                        System.IO.SearchOption searchOption = folderRule.SubDirectory ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
                         DirectoryInfo di = new DirectoryInfo(folderRule.Folder);
-                        FullDirList(di, "*", src);
+                        FullDirList(di, "*", searchOption);
                         returnValue += files.Count;
                     }
                 }
@@ -198,9 +198,9 @@ namespace DragonflyFileSorter
 
             // Rules are reloaded from disk on every run, so edits saved since the last run take
             // effect and the increments saved at the end of the previous run are picked up.
-            folderRulesList = JsonHelper.GetAllRules();
+            loadedRuleSets = JsonHelper.GetAllRules();
 
-            foreach (var ruleSet in folderRulesList.RuleSet)
+            foreach (var ruleSet in loadedRuleSets.RuleSet)
             {
                 if (ruleSet != null && ruleSet.Enabled && !Sort.Worker.CancellationPending)
                 {
@@ -212,15 +212,15 @@ namespace DragonflyFileSorter
                         files.Clear();
                         folders.Clear();
 
-                        System.IO.SearchOption src = folderRule.SubDirectory ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
+                        System.IO.SearchOption searchOption = folderRule.SubDirectory ? System.IO.SearchOption.AllDirectories : System.IO.SearchOption.TopDirectoryOnly;
                         DirectoryInfo di = new DirectoryInfo(folderRule.Folder);
-                        FullDirList(di, "*", src);
+                        FullDirList(di, "*", searchOption);
 
                         // Empty folders are removed before the file pass, and only on a real run;
                         // a preview never deletes anything.
                         if (!Sort.preview && ruleSet.DeleteEmptyFolders)
                         {
-                            deleteEmptyFolders(di.FullName, src);
+                            deleteEmptyFolders(di.FullName, searchOption);
                         }
 
                         foreach (var file in files)
@@ -257,9 +257,9 @@ namespace DragonflyFileSorter
                                             // The path before the action is kept so the log line
                                             // records the source; undo needs both source and
                                             // target to reverse a copy, move or rename.
-                                            string origonalFileName = foundFileName;
+                                            string originalFileName = foundFileName;
                                             foundFileName = doAction(foundFileName, destinationRule.Action, advancedDestination, ruleSet);
-                                            writeLog(origonalFileName, destinationRule.Action, advancedDestination, false, ruleIncrement, ruleSet);
+                                            writeLog(originalFileName, destinationRule.Action, advancedDestination, false, ruleIncrement, ruleSet);
 
                                             ruleSet.RuleIncrement = ruleIncrement;
                                         }
@@ -798,7 +798,7 @@ namespace DragonflyFileSorter
                 {
                     // Log Error
                     previewLog.Add("" + action + ": " + filePath + " - " + advancedDestination);
-                    errorCount++; ;
+                    errorCount++;
                 }
                 else
                 {
@@ -1054,14 +1054,14 @@ namespace DragonflyFileSorter
                     }
                     break;
                 case Condition.NotMatchOneOf:
-                    // Despite its name, noneMatch becomes true when any entry matches; the file
-                    // passes only when no entry matched.
-                    bool noneMatch = false;
+                    // anyMatch becomes true when any entry matches; the file passes only when no
+                    // entry matched.
+                    bool anyMatch = false;
                     foreach (string match in fileNameToMatch.Split(','))
                     {
-                        if (match.Trim() == fileName) noneMatch = true;
+                        if (match.Trim() == fileName) anyMatch = true;
                     }
-                    if (!noneMatch) return true;
+                    if (!anyMatch) return true;
                     break;
 
             }
@@ -1073,15 +1073,15 @@ namespace DragonflyFileSorter
         /// </summary>
         /// <param name="filePath">Path to the file</param>
         /// <param name="condition">condition of the file title</param>
-        /// <param name="fileNameToMatch">value or string to match the file title against</param>
-        private static bool mp3TitleMatches(string filePath, Condition condition, string fileNameToMatch)
+        /// <param name="titleToMatch">value or string to match the file title against</param>
+        private static bool mp3TitleMatches(string filePath, Condition condition, string titleToMatch)
         {
             // Each tag check opens the file with TagLib; a file TagLib cannot read counts as
             // having no tag.
             try
             {
                 //Lower Cases the file name and file name to match as string comparison is case sensetive
-                fileNameToMatch = fileNameToMatch.ToLower();
+                titleToMatch = titleToMatch.ToLower();
                 TagLib.File file = null;
 
                 try
@@ -1097,42 +1097,42 @@ namespace DragonflyFileSorter
                     case Condition.Matches:
                         // A missing title makes the outer catch return false, so even the "Not"
                         // conditions fail for a file with no title tag.
-                        if (file != null && file.Tag.Title.ToLower() == fileNameToMatch) return true;
+                        if (file != null && file.Tag.Title.ToLower() == titleToMatch) return true;
                         break;
                     case Condition.NotMatches:
                         // A file TagLib cannot open passes every "Not" condition and fails every
                         // positive one.
-                        if (file == null || file.Tag.Title.ToLower() != fileNameToMatch) return true;
+                        if (file == null || file.Tag.Title.ToLower() != titleToMatch) return true;
                         break;
                     case Condition.Contains:
-                        if (file != null && file.Tag.Title.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file != null && file.Tag.Title.ToLower().Contains(titleToMatch)) return true;
                         break;
                     case Condition.NotContains:
-                        if (file == null || !file.Tag.Title.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file == null || !file.Tag.Title.ToLower().Contains(titleToMatch)) return true;
                         break;
                     case Condition.RegexMatch:
-                        if (file != null && Regex.Match(file.Tag.Title.ToLower(), fileNameToMatch).Success) return true;
+                        if (file != null && Regex.Match(file.Tag.Title.ToLower(), titleToMatch).Success) return true;
                         break;
                     case Condition.NotRegexMatch:
-                        if (file == null || !Regex.Match(file.Tag.Title.ToLower(), fileNameToMatch).Success) return true;
+                        if (file == null || !Regex.Match(file.Tag.Title.ToLower(), titleToMatch).Success) return true;
                         break;
                     case Condition.MatchesOneOf:
                         if (file != null)
                         {
-                            foreach (string match in fileNameToMatch.Split(','))
+                            foreach (string match in titleToMatch.Split(','))
                             {
                                 if (match.Trim() == file.Tag.Title.ToLower()) return true;
                             }
                         }
                         break;
                     case Condition.NotMatchOneOf:
-                        bool noneMatch = false;
+                        bool anyMatch = false;
                         if (file == null) return true;
-                        foreach (string match in fileNameToMatch.Split(','))
+                        foreach (string match in titleToMatch.Split(','))
                         {
-                            if (match.Trim() == file.Tag.Title.ToLower()) noneMatch = true;
+                            if (match.Trim() == file.Tag.Title.ToLower()) anyMatch = true;
                         }
-                        if (!noneMatch) return true;
+                        if (!anyMatch) return true;
                         break;
 
                 }
@@ -1148,14 +1148,14 @@ namespace DragonflyFileSorter
         /// </summary>
         /// <param name="filePath">Path to the file</param>
         /// <param name="condition">condition of the file artist</param>
-        /// <param name="fileNameToMatch">value or string to match the file artist against</param>
-        private static bool mp3ArtistMatches(string filePath, Condition condition, string fileNameToMatch)
+        /// <param name="artistToMatch">value or string to match the file artist against</param>
+        private static bool mp3ArtistMatches(string filePath, Condition condition, string artistToMatch)
         {
             try
             {
 
                 //Lower Cases the file name and file name to match as string comparison is case sensetive
-                fileNameToMatch = fileNameToMatch.ToLower();
+                artistToMatch = artistToMatch.ToLower();
                 TagLib.File file = null;
 
                 try
@@ -1169,40 +1169,40 @@ namespace DragonflyFileSorter
                 switch (condition)
                 {
                     case Condition.Matches:
-                        if (file != null && file.Tag.FirstPerformer.ToLower() == fileNameToMatch) return true;
+                        if (file != null && file.Tag.FirstPerformer.ToLower() == artistToMatch) return true;
                         break;
                     case Condition.NotMatches:
-                        if (file == null || file.Tag.FirstPerformer.ToLower() != fileNameToMatch) return true;
+                        if (file == null || file.Tag.FirstPerformer.ToLower() != artistToMatch) return true;
                         break;
                     case Condition.Contains:
-                        if (file != null && file.Tag.FirstPerformer.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file != null && file.Tag.FirstPerformer.ToLower().Contains(artistToMatch)) return true;
                         break;
                     case Condition.NotContains:
-                        if (file == null || !file.Tag.FirstPerformer.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file == null || !file.Tag.FirstPerformer.ToLower().Contains(artistToMatch)) return true;
                         break;
                     case Condition.RegexMatch:
-                        if (file != null && Regex.Match(file.Tag.FirstPerformer.ToLower(), fileNameToMatch).Success) return true;
+                        if (file != null && Regex.Match(file.Tag.FirstPerformer.ToLower(), artistToMatch).Success) return true;
                         break;
                     case Condition.NotRegexMatch:
-                        if (file == null || !Regex.Match(file.Tag.FirstPerformer.ToLower(), fileNameToMatch).Success) return true;
+                        if (file == null || !Regex.Match(file.Tag.FirstPerformer.ToLower(), artistToMatch).Success) return true;
                         break;
                     case Condition.MatchesOneOf:
                         if (file != null)
                         {
-                            foreach (string match in fileNameToMatch.Split(','))
+                            foreach (string match in artistToMatch.Split(','))
                             {
                                 if (match.Trim() == file.Tag.FirstPerformer.ToLower()) return true;
                             }
                         }
                         break;
                     case Condition.NotMatchOneOf:
-                        bool noneMatch = false;
+                        bool anyMatch = false;
                         if (file == null) return true;
-                        foreach (string match in fileNameToMatch.Split(','))
+                        foreach (string match in artistToMatch.Split(','))
                         {
-                            if (match.Trim() == file.Tag.FirstPerformer.ToLower()) noneMatch = true;
+                            if (match.Trim() == file.Tag.FirstPerformer.ToLower()) anyMatch = true;
                         }
-                        if (!noneMatch) return true;
+                        if (!anyMatch) return true;
                         break;
 
                 }
@@ -1218,11 +1218,11 @@ namespace DragonflyFileSorter
         /// </summary>
         /// <param name="filePath">Path to the file</param>
         /// <param name="condition">condition of the file album</param>
-        /// <param name="fileNameToMatch">value or string to match the file album against</param>
-        private static bool mp3AlbumMatches(string filePath, Condition condition, string fileNameToMatch)
+        /// <param name="albumToMatch">value or string to match the file album against</param>
+        private static bool mp3AlbumMatches(string filePath, Condition condition, string albumToMatch)
         {
             //Lower Cases the file name and file name to match as string comparison is case sensetive
-            fileNameToMatch = fileNameToMatch.ToLower();
+            albumToMatch = albumToMatch.ToLower();
             try
             {
                 TagLib.File file = null;
@@ -1238,40 +1238,40 @@ namespace DragonflyFileSorter
                 switch (condition)
                 {
                     case Condition.Matches:
-                        if (file != null && file.Tag.Album.ToLower() == fileNameToMatch) return true;
+                        if (file != null && file.Tag.Album.ToLower() == albumToMatch) return true;
                         break;
                     case Condition.NotMatches:
-                        if (file == null || file.Tag.Album.ToLower() != fileNameToMatch) return true;
+                        if (file == null || file.Tag.Album.ToLower() != albumToMatch) return true;
                         break;
                     case Condition.Contains:
-                        if (file != null && file.Tag.Album.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file != null && file.Tag.Album.ToLower().Contains(albumToMatch)) return true;
                         break;
                     case Condition.NotContains:
-                        if (file == null || !file.Tag.Album.ToLower().Contains(fileNameToMatch)) return true;
+                        if (file == null || !file.Tag.Album.ToLower().Contains(albumToMatch)) return true;
                         break;
                     case Condition.RegexMatch:
-                        if (file != null && Regex.Match(file.Tag.Album.ToLower(), fileNameToMatch).Success) return true;
+                        if (file != null && Regex.Match(file.Tag.Album.ToLower(), albumToMatch).Success) return true;
                         break;
                     case Condition.NotRegexMatch:
-                        if (file == null || !Regex.Match(file.Tag.Album.ToLower(), fileNameToMatch).Success) return true;
+                        if (file == null || !Regex.Match(file.Tag.Album.ToLower(), albumToMatch).Success) return true;
                         break;
                     case Condition.MatchesOneOf:
                         if (file != null)
                         {
-                            foreach (string match in fileNameToMatch.Split(','))
+                            foreach (string match in albumToMatch.Split(','))
                             {
                                 if (match.Trim() == file.Tag.Album.ToLower()) return true;
                             }
                         }
                         break;
                     case Condition.NotMatchOneOf:
-                        bool noneMatch = false;
+                        bool anyMatch = false;
                         if (file == null) return true;
-                        foreach (string match in fileNameToMatch.Split(','))
+                        foreach (string match in albumToMatch.Split(','))
                         {
-                            if (match.Trim() == file.Tag.Album.ToLower()) noneMatch = true;
+                            if (match.Trim() == file.Tag.Album.ToLower()) anyMatch = true;
                         }
-                        if (!noneMatch) return true;
+                        if (!anyMatch) return true;
                         break;
 
                 }
@@ -1287,8 +1287,8 @@ namespace DragonflyFileSorter
         /// </summary>
         /// <param name="filePath">Path to the file</param>
         /// <param name="condition">condition of the file track</param>
-        /// <param name="fileSizeToMatch">value or string to match the file track against</param>
-        private static bool mp3TrackMatches(string filePath, Condition condition, int fileSizeToMatch)
+        /// <param name="trackToMatch">value or string to match the file track against</param>
+        private static bool mp3TrackMatches(string filePath, Condition condition, int trackToMatch)
         {
             try
             {
@@ -1309,22 +1309,22 @@ namespace DragonflyFileSorter
                 switch (condition)
                 {
                     case Condition.GreaterThan:
-                        if (file.Tag.Track > fileSizeToMatch) return true;
+                        if (file.Tag.Track > trackToMatch) return true;
                         break;
                     case Condition.LessThan:
-                        if (file.Tag.Track < fileSizeToMatch) return true;
+                        if (file.Tag.Track < trackToMatch) return true;
                         break;
                     case Condition.EqualTo:
-                        if (file.Tag.Track == fileSizeToMatch) return true;
+                        if (file.Tag.Track == trackToMatch) return true;
                         break;
                     case Condition.GreaterOrEqualTo:
-                        if (file.Tag.Track >= fileSizeToMatch) return true;
+                        if (file.Tag.Track >= trackToMatch) return true;
                         break;
                     case Condition.LessThanOrEqualTo:
-                        if (file.Tag.Track <= fileSizeToMatch) return true;
+                        if (file.Tag.Track <= trackToMatch) return true;
                         break;
                     case Condition.NotEqualTo:
-                        if (file.Tag.Track != fileSizeToMatch) return true;
+                        if (file.Tag.Track != trackToMatch) return true;
                         break;
 
                 }
@@ -1340,8 +1340,8 @@ namespace DragonflyFileSorter
         /// </summary>
         /// <param name="filePath">Path to the file</param>
         /// <param name="condition">condition of the file length (duration)</param>
-        /// <param name="fileSizeToMatch">value or string to match the file length (duration) against</param>
-        private static bool mp3DurationMatches(string filePath, Condition condition, int fileSizeToMatch)
+        /// <param name="durationToMatch">value or string to match the file length (duration) against</param>
+        private static bool mp3DurationMatches(string filePath, Condition condition, int durationToMatch)
         {
             try
             {
@@ -1363,22 +1363,22 @@ namespace DragonflyFileSorter
                         // Duration is compared in whole and fractional seconds against a whole
                         // number, so EqualTo rarely matches exactly, e.g. 180.4 seconds is not
                         // equal to 180.
-                        if (file.Properties.Duration.TotalSeconds > fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds > durationToMatch) return true;
                         break;
                     case Condition.LessThan:
-                        if (file.Properties.Duration.TotalSeconds < fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds < durationToMatch) return true;
                         break;
                     case Condition.EqualTo:
-                        if (file.Properties.Duration.TotalSeconds == fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds == durationToMatch) return true;
                         break;
                     case Condition.GreaterOrEqualTo:
-                        if (file.Properties.Duration.TotalSeconds >= fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds >= durationToMatch) return true;
                         break;
                     case Condition.LessThanOrEqualTo:
-                        if (file.Properties.Duration.TotalSeconds <= fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds <= durationToMatch) return true;
                         break;
                     case Condition.NotEqualTo:
-                        if (file.Properties.Duration.TotalSeconds != fileSizeToMatch) return true;
+                        if (file.Properties.Duration.TotalSeconds != durationToMatch) return true;
                         break;
 
                 }
@@ -1399,44 +1399,44 @@ namespace DragonflyFileSorter
         {
             // The leading dot is removed from both sides, so ".MP3" and "mp3" both compare as
             // "mp3"; a file with no extension compares as an empty string.
-            string fileName = System.IO.Path.GetExtension(filePath).ToLower();
+            string fileExtension = System.IO.Path.GetExtension(filePath).ToLower();
             //Trim the Extension so both are without "."
-            fileName = fileName.Replace(".", string.Empty);
+            fileExtension = fileExtension.Replace(".", string.Empty);
             extensionToMatch = extensionToMatch.Replace(".", string.Empty).ToLower();
 
             switch (condition)
             {
                 case Condition.Matches:
-                    if (extensionToMatch == fileName) return true;
+                    if (extensionToMatch == fileExtension) return true;
                     break;
                 case Condition.NotMatches:
-                    if (extensionToMatch != fileName) return true;
+                    if (extensionToMatch != fileExtension) return true;
                     break;
                 case Condition.Contains:
-                    if (fileName.Contains(extensionToMatch)) return true;
+                    if (fileExtension.Contains(extensionToMatch)) return true;
                     break;
                 case Condition.NotContains:
-                    if (!fileName.Contains(extensionToMatch)) return true;
+                    if (!fileExtension.Contains(extensionToMatch)) return true;
                     break;
                 case Condition.RegexMatch:
-                    if (Regex.Match(fileName, extensionToMatch).Success) return true;
+                    if (Regex.Match(fileExtension, extensionToMatch).Success) return true;
                     break;
                 case Condition.NotRegexMatch:
-                    if (!Regex.Match(fileName, extensionToMatch).Success) return true;
+                    if (!Regex.Match(fileExtension, extensionToMatch).Success) return true;
                     break;
                 case Condition.MatchesOneOf:
                     foreach (string match in extensionToMatch.Split(','))
                     {
-                        if (match.Trim() == fileName) return true;
+                        if (match.Trim() == fileExtension) return true;
                     }
                     break;
                 case Condition.NotMatchOneOf:
-                    bool noneMatch = false;
+                    bool anyMatch = false;
                     foreach (string match in extensionToMatch.Split(','))
                     {
-                        if (match.Trim() == fileName) noneMatch = true;
+                        if (match.Trim() == fileExtension) anyMatch = true;
                     }
-                    if (!noneMatch) return true;
+                    if (!anyMatch) return true;
                     break;
 
             }
