@@ -26,7 +26,7 @@ namespace DragonflyFileSorter
         /// Shared by the reads and writes in this class so that one thread does not read a file
         /// while another is writing it. This only covers threads within this process.
         /// </summary>
-        private static object _sbSync = new object();
+        private static object _fileSync = new object();
         /// <summary>
         /// Ends with a backslash so that file names can be appended by plain concatenation.
         /// </summary>
@@ -54,7 +54,7 @@ namespace DragonflyFileSorter
                         // next free "Name (n)". The file under the original name is left in place.
                         var newFileName = saveOverExistingFile(ruleSet.RuleName);
 
-                        lock (_sbSync)
+                        lock (_fileSync)
                         {
                             using (StreamWriter file = new StreamWriter(saveLocation + newFileName + ".rule", false))
                             {
@@ -72,7 +72,7 @@ namespace DragonflyFileSorter
                     {
                         // The new file is written before the old one is deleted, so a failed write
                         // still leaves the old rule on disk.
-                        lock (_sbSync)
+                        lock (_fileSync)
                         {
                             using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
                             {
@@ -94,7 +94,7 @@ namespace DragonflyFileSorter
                 else
                 {
                     // The name is unchanged, so the existing file is overwritten in place.
-                    lock (_sbSync)
+                    lock (_fileSync)
                     {
                         using (StreamWriter file = new StreamWriter(saveLocation + ruleSet.RuleName + ".rule", false))
                         {
@@ -142,7 +142,7 @@ namespace DragonflyFileSorter
             {
                 string json;
 
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     using (StreamReader reader = new StreamReader(saveLocation + ruleName + ".rule", System.Text.Encoding.UTF8))
                     {
@@ -191,12 +191,12 @@ namespace DragonflyFileSorter
             //Validate that the rule has Json Data
             if (json.Length > 0)
             {
-                JsonSchema schema = JsonSchema.Parse(jsonSchemaString);
+                JsonSchema.Parse(jsonSchemaString);
 
                 try
                 {
                     // JObject.Parse also rejects top-level arrays, so only JSON objects pass.
-                    JObject ruleItem = JObject.Parse(json);
+                    JObject.Parse(json);
 
                     return true;
                 }
@@ -293,7 +293,7 @@ namespace DragonflyFileSorter
             {
                 string line;
 
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     //Read the log file line by line
                     using (StreamReader reader = new StreamReader(saveLocation + "Logs\\" + logName + ".log", System.Text.Encoding.UTF8))
@@ -346,7 +346,7 @@ namespace DragonflyFileSorter
                     Directory.CreateDirectory(saveLocation);
                 }
 
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     using (StreamWriter file = new StreamWriter(saveLocation + ruleName + ".folder", false))
                     {
@@ -368,7 +368,7 @@ namespace DragonflyFileSorter
         public static FolderRules LoadFolderRule(string folderRuleName)
         {
             string json;
-            lock (_sbSync)
+            lock (_fileSync)
             {
                 using (StreamReader reader = new StreamReader(saveLocation + folderRuleName + ".folder", System.Text.Encoding.UTF8))
                 {
@@ -376,9 +376,7 @@ namespace DragonflyFileSorter
                 }
             }
 
-            FolderRules folderRules = JsonConvert.DeserializeObject<FolderRules>(json);
-
-            return folderRules;
+            return JsonConvert.DeserializeObject<FolderRules>(json);
         }
 
         /// <summary>
@@ -388,7 +386,7 @@ namespace DragonflyFileSorter
         {
             try
             {
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     File.Delete(saveLocation + ruleName + ".rule");
                 }
@@ -434,30 +432,30 @@ namespace DragonflyFileSorter
                     // numbered name.
                     var newLogName = saveOverExistingFile(logName, "Logs\\", ".log");
 
-                    lock (_sbSync)
+                    lock (_fileSync)
                     {
                         using (StreamWriter logFile = new StreamWriter(saveLocation + "Logs\\" + newLogName + ".log", false))
                         {
                             logFile.WriteLine(timeTaken);
 
-                            foreach (var version in log)
+                            foreach (var line in log)
                             {
-                                logFile.WriteLine(version);
+                                logFile.WriteLine(line);
                             }
                         }
                     }
                 }
                 else
                 {
-                    lock (_sbSync)
+                    lock (_fileSync)
                     {
                         using (StreamWriter logFile = new StreamWriter(saveLocation + "Logs\\" + logName + ".log", false))
                         {
                             logFile.WriteLine(timeTaken);
 
-                            foreach (var version in log)
+                            foreach (var line in log)
                             {
-                                logFile.WriteLine(version);
+                                logFile.WriteLine(line);
                             }
                         }
                     }
@@ -480,7 +478,7 @@ namespace DragonflyFileSorter
                     Directory.CreateDirectory(saveLocation);
                 }
 
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     using (StreamWriter file = new StreamWriter(saveLocation + "global.config", false))
                     {
@@ -507,7 +505,7 @@ namespace DragonflyFileSorter
             {
                 string json;
 
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     using (StreamReader reader = new StreamReader(saveLocation + "global.config", System.Text.Encoding.UTF8))
                     {
@@ -594,7 +592,7 @@ namespace DragonflyFileSorter
         {
             try
             {
-                lock (_sbSync)
+                lock (_fileSync)
                 {
                     File.Delete(saveLocation + "\\Logs\\" + currentlySelectedLog + ".log");
                 }
