@@ -153,7 +153,7 @@ namespace DragonflyFileSorter
     /// </summary>
     public enum ControlType
     {
-        CondtionCombo,
+        ConditionCombo,
         OperationCombo,
         PropertyText,
         RemoveItemButton,

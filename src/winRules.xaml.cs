@@ -21,7 +21,7 @@ namespace DragonflyFileSorter
         /// <summary>
         /// Object that stores all the main Controls for each configurable condition in the rules display
         /// </summary>
-        private List<ComboBox> OperatorsCombosList = new List<ComboBox>();
+        private List<ComboBox> OperationCombosList = new List<ComboBox>();
         /// <summary>
         /// These five lists are parallel: index i in each holds a control of the i-th condition
         /// row. Handlers find a row by locating the sender in one list and reading the rest at that
@@ -34,7 +34,7 @@ namespace DragonflyFileSorter
         /// <summary>
         /// Object that stores all the main controls for each configurable destination in the rules display
         /// </summary>
-        private List<TextBox> DestinationComboList = new List<TextBox>();
+        private List<TextBox> DestinationTextBoxList = new List<TextBox>();
         /// <summary>
         /// Parallel lists for action rows, kept aligned by index in the same way as the condition
         /// lists.
@@ -46,9 +46,9 @@ namespace DragonflyFileSorter
         /// <summary>
         /// Object that stores all the main controls for each configurable Source Folder in the rules display
         /// </summary>
-        private List<TextBox> SourceFolderComboList = new List<TextBox>();
+        private List<TextBox> SourceFolderTextBoxList = new List<TextBox>();
         /// <summary>
-        /// Parallel lists for source folder rows. SourceFolderComboList, SubFolderCheckBoxList,
+        /// Parallel lists for source folder rows. SourceFolderTextBoxList, SubFolderCheckBoxList,
         /// SourceBrowseButtonList and RemoveFolderButtonList share indices.
         /// </summary>
         private List<CheckBox> SubFolderCheckBoxList = new List<CheckBox>();
@@ -94,7 +94,7 @@ namespace DragonflyFileSorter
                         // Condition rows start at index 1 because row 0 of the conditions canvas
                         // holds the heading and the + button. Folder and action rows pass i, and
                         // createControl adds their offset itself.
-                        ComboBox ConditionCombo = (ComboBox)createControl(i + 1, ControlType.CondtionCombo);
+                        ComboBox ConditionCombo = (ComboBox)createControl(i + 1, ControlType.ConditionCombo);
                         ComboBox OperationCombo = (ComboBox)createControl(i + 1, ControlType.OperationCombo);
                         TextBox PropertyText = (TextBox)createControl(i + 1, ControlType.PropertyText);
                         ComboBox PropertyOptionsCombo = (ComboBox)createControl(i + 1, ControlType.PropertyOptionsCombo);
@@ -269,13 +269,13 @@ namespace DragonflyFileSorter
                     //Populate the combo with Operations
                     addOperationsCombo(OperationCombo);
                     //add a reference of the newly created combo box to the stored list of combo boxes
-                    OperatorsCombosList.Add(OperationCombo);
+                    OperationCombosList.Add(OperationCombo);
                     //add the newly created combo box to the canvas
                     canvas.Children.Add(OperationCombo);
                     return OperationCombo;
 
                 //Repeat process for each new control created
-                case ControlType.CondtionCombo:
+                case ControlType.ConditionCombo:
                     ComboBox ConditionCombo = new ComboBox();
                     Canvas.SetTop(ConditionCombo, (30 * index));
                     Canvas.SetLeft(ConditionCombo, 200);
@@ -289,19 +289,19 @@ namespace DragonflyFileSorter
                     return ConditionCombo;
 
                 case ControlType.PropertyText:
-                    TextBox TextBox = new TextBox();
-                    Canvas.SetTop(TextBox, (30 * index));
-                    Canvas.SetLeft(TextBox, 360);
-                    TextBox.Width = 200;
+                    TextBox propertyText = new TextBox();
+                    Canvas.SetTop(propertyText, (30 * index));
+                    Canvas.SetLeft(propertyText, 360);
+                    propertyText.Width = 200;
                     // Hidden until conditionCombo_SelectedIndexChanged shows it.
-                    TextBox.Visibility = System.Windows.Visibility.Hidden;
+                    propertyText.Visibility = System.Windows.Visibility.Hidden;
 
-                    TextBox.MouseEnter += new MouseEventHandler(textBox_MouseOver);
-                    TextBox.GotFocus += new RoutedEventHandler(propertyText_GotFocus);
-                    TextBox.LostFocus += new RoutedEventHandler(propertyText_LostFocus);
-                    PropertyTextBoxList.Add(TextBox);
-                    canvas.Children.Add(TextBox);
-                    return TextBox;
+                    propertyText.MouseEnter += new MouseEventHandler(textBox_MouseOver);
+                    propertyText.GotFocus += new RoutedEventHandler(propertyText_GotFocus);
+                    propertyText.LostFocus += new RoutedEventHandler(propertyText_LostFocus);
+                    PropertyTextBoxList.Add(propertyText);
+                    canvas.Children.Add(propertyText);
+                    return propertyText;
 
                 case ControlType.PropertyOptionsCombo:
                     ComboBox PropertyOptionsCombo = new ComboBox();
@@ -334,7 +334,7 @@ namespace DragonflyFileSorter
                     sourceFolderText.Width = 200;
 
                     sourceFolderText.MouseEnter += new MouseEventHandler(textBox_MouseOver);
-                    SourceFolderComboList.Add(sourceFolderText);
+                    SourceFolderTextBoxList.Add(sourceFolderText);
                     folderCanvas.Children.Add(sourceFolderText);
                     return sourceFolderText;
 
@@ -395,7 +395,7 @@ namespace DragonflyFileSorter
 
                     destinationTextBox.MouseEnter += new MouseEventHandler(textBox_MouseOver);
 
-                    DestinationComboList.Add(destinationTextBox);
+                    DestinationTextBoxList.Add(destinationTextBox);
                     destinationCanvas.Children.Add(destinationTextBox);
                     return destinationTextBox;
 
@@ -451,16 +451,16 @@ namespace DragonflyFileSorter
         private void propertyText_GotFocus(object sender, RoutedEventArgs e)
         {
             //Find the controls index from inside the object
-            TextBox button = (TextBox)sender;
+            TextBox textBox = (TextBox)sender;
             // Remembers which property box opened the calendar; calendar_SelectedDatesChanged and
             // the toggle handlers write into it. The calendar is only made visible from here, so
             // dateTextBox is set before those handlers act on it.
-            int index = PropertyTextBoxList.FindIndex(x => x == button);
+            int index = PropertyTextBoxList.FindIndex(x => x == textBox);
 
-            dateTextBox = button;
+            dateTextBox = textBox;
             //store a handle to the other objects so we can prepopulate them with the dropdowns
-            ComboBox condition = OperatorsCombosList[index];
-            KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)condition.SelectedItem;
+            ComboBox operationCombo = OperationCombosList[index];
+            KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)operationCombo.SelectedItem;
             Operation operation = (Operation)Enum.Parse(typeof(Operation), keyValuePair.Key);
 
             if (operation == Operation.DateCreated || operation == Operation.DateModified)
@@ -516,7 +516,7 @@ namespace DragonflyFileSorter
 
             // The dialog receives this row's destination text box itself, and ShowDialog blocks
             // until it closes.
-            winAdvancedDestinations advDest = new winAdvancedDestinations(DestinationComboList[index], wnd);
+            winAdvancedDestinations advDest = new winAdvancedDestinations(DestinationTextBoxList[index], wnd);
             advDest.ShowDialog();
 
 
@@ -537,7 +537,7 @@ namespace DragonflyFileSorter
 
             // The row is found by the combo's position in ActionCombosList; the other action lists
             // hold the same row at the same index.
-            TextBox destinationText = DestinationComboList[ActionCombosList.FindIndex(x => x == combo)];
+            TextBox destinationText = DestinationTextBoxList[ActionCombosList.FindIndex(x => x == combo)];
             Button browseButton = DestinationBrowseButtonList[ActionCombosList.FindIndex(x => x == combo)];
             Button advancedButton = AdvancedDestinationButtonList[ActionCombosList.FindIndex(x => x == combo)];
 
@@ -624,7 +624,7 @@ namespace DragonflyFileSorter
 
             if (result == DialogResult.OK)
             {
-                SourceFolderComboList[index].Text = fbd.SelectedPath;
+                SourceFolderTextBoxList[index].Text = fbd.SelectedPath;
             }
         }
 
@@ -645,7 +645,7 @@ namespace DragonflyFileSorter
 
             if (result == DialogResult.OK)
             {
-                DestinationComboList[index].Text = fbd.SelectedPath;
+                DestinationTextBoxList[index].Text = fbd.SelectedPath;
             }
         }
 
@@ -658,8 +658,8 @@ namespace DragonflyFileSorter
             int index = RemoveDestinationButtonList.FindIndex(x => x == button);
 
             //Remove Controls from canvas and lists
-            destinationCanvas.Children.Remove(DestinationComboList[index]);
-            DestinationComboList.RemoveAt(index);
+            destinationCanvas.Children.Remove(DestinationTextBoxList[index]);
+            DestinationTextBoxList.RemoveAt(index);
             destinationCanvas.Children.Remove(RemoveDestinationButtonList[index]);
             RemoveDestinationButtonList.RemoveAt(index);
             destinationCanvas.Children.Remove(ActionCombosList[index]);
@@ -669,7 +669,7 @@ namespace DragonflyFileSorter
             destinationCanvas.Children.Remove(AdvancedDestinationButtonList[index]);
             AdvancedDestinationButtonList.RemoveAt(index);
             //If there were more than 2 elements before the removal, shrink the grid back by one row
-            if (DestinationComboList.Count > 1)
+            if (DestinationTextBoxList.Count > 1)
             {
                 // Mirrors the growth in btnAddDestination_click. Each row beyond the second gives
                 // back 30, so with two or fewer rows left the grid is back to its XAML height of
@@ -689,8 +689,8 @@ namespace DragonflyFileSorter
             int index = RemoveFolderButtonList.FindIndex(x => x == button);
 
             //Remove Controls from canvas and lists
-            folderCanvas.Children.Remove(SourceFolderComboList[index]);
-            SourceFolderComboList.RemoveAt(index);
+            folderCanvas.Children.Remove(SourceFolderTextBoxList[index]);
+            SourceFolderTextBoxList.RemoveAt(index);
             folderCanvas.Children.Remove(RemoveFolderButtonList[index]);
             RemoveFolderButtonList.RemoveAt(index);
             folderCanvas.Children.Remove(SourceBrowseButtonList[index]);
@@ -699,7 +699,7 @@ namespace DragonflyFileSorter
             SubFolderCheckBoxList.RemoveAt(index);
 
             //If there were more than 2 elements before the removal, shrink the grid back by one row
-            if (SourceFolderComboList.Count > 1)
+            if (SourceFolderTextBoxList.Count > 1)
             {
                 // The conditions and actions grids sit below the folder grid, so they move up with
                 // it.
@@ -731,8 +731,8 @@ namespace DragonflyFileSorter
             PropertyTextBoxList.RemoveAt(index);
             canvas.Children.Remove(ConditionCombosList[index]);
             ConditionCombosList.RemoveAt(index);
-            canvas.Children.Remove(OperatorsCombosList[index]);
-            OperatorsCombosList.RemoveAt(index);
+            canvas.Children.Remove(OperationCombosList[index]);
+            OperationCombosList.RemoveAt(index);
             canvas.Children.Remove(PropertyOptionsComboList[index]);
             PropertyOptionsComboList.RemoveAt(index);
             canvas.Children.Remove(RemoveItemButtonList[index]);
@@ -740,7 +740,7 @@ namespace DragonflyFileSorter
 
             //If there are more than 4 elements before we remove this rule, then resize the grid accordingly.
             //We would then have less than 4 elements after the removal and the grid can be set back to its original size
-            if (OperatorsCombosList.Count > 3)
+            if (OperationCombosList.Count > 3)
             {
                 // Shrinks only when five or more rows existed before removal, matching the growth
                 // in btnAdd_click.
@@ -762,9 +762,9 @@ namespace DragonflyFileSorter
         {
             // Row i goes to 30 × (i + 1), so the first row sits at 30 under the heading, as in
             // createControl.
-            for (int i = 0; i < OperatorsCombosList.Count; i++)
+            for (int i = 0; i < OperationCombosList.Count; i++)
             {
-                Canvas.SetTop(OperatorsCombosList[i], (30 * (i + 1)));
+                Canvas.SetTop(OperationCombosList[i], (30 * (i + 1)));
                 Canvas.SetTop(PropertyTextBoxList[i], (30 * (i + 1)));
                 Canvas.SetTop(ConditionCombosList[i], (30 * (i + 1)));
                 Canvas.SetTop(PropertyOptionsComboList[i], (30 * (i + 1)));
@@ -774,9 +774,9 @@ namespace DragonflyFileSorter
 
         private void organiseFolderControls()
         {
-            for (int i = 0; i < SourceFolderComboList.Count; i++)
+            for (int i = 0; i < SourceFolderTextBoxList.Count; i++)
             {
-                Canvas.SetTop(SourceFolderComboList[i], (30 * i + 30));
+                Canvas.SetTop(SourceFolderTextBoxList[i], (30 * i + 30));
                 Canvas.SetTop(RemoveFolderButtonList[i], (30 * i + 30));
                 Canvas.SetTop(SourceBrowseButtonList[i], (30 * i + 31));
                 Canvas.SetTop(SubFolderCheckBoxList[i], (30 * i + 33));
@@ -784,9 +784,9 @@ namespace DragonflyFileSorter
         }
         private void organiseDestinationControls()
         {
-            for (int i = 0; i < DestinationComboList.Count; i++)
+            for (int i = 0; i < DestinationTextBoxList.Count; i++)
             {
-                Canvas.SetTop(DestinationComboList[i], (30 * i + 22));
+                Canvas.SetTop(DestinationTextBoxList[i], (30 * i + 22));
                 Canvas.SetTop(ActionCombosList[i], (30 * i + 22));
                 Canvas.SetTop(RemoveDestinationButtonList[i], (30 * i + 22));
                 Canvas.SetTop(DestinationBrowseButtonList[i], (30 * i + 22));
@@ -799,12 +799,12 @@ namespace DragonflyFileSorter
             //Load Handles to the combo and relevant sibling controls
             ComboBox combo = (ComboBox)sender;
             TextBox propertyText = PropertyTextBoxList[ConditionCombosList.FindIndex(x => x == combo)];
-            ComboBox OperatorsCombo = OperatorsCombosList[ConditionCombosList.FindIndex(x => x == combo)];
+            ComboBox OperationCombo = OperationCombosList[ConditionCombosList.FindIndex(x => x == combo)];
             ComboBox propOptionsCombo = PropertyOptionsComboList[ConditionCombosList.FindIndex(x => x == combo)];
             // This handler also runs when operationCombo_SelectedIndexChanged clears this combo,
             // so it keys off the operation, which is already selected at that point, rather than
             // off its own selection.
-            KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)OperatorsCombo.SelectedItem;
+            KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)OperationCombo.SelectedItem;
             Operation operation = (Operation)Enum.Parse(typeof(Operation), keyValuePair.Key);
 
             //make the control visible regardless so the user can at least enter a value without selecting a condition
@@ -856,8 +856,8 @@ namespace DragonflyFileSorter
             ComboBox combo = (ComboBox)sender;
             KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)combo.SelectedItem;
             Operation key = (Operation)Enum.Parse(typeof(Operation), keyValuePair.Key);
-            ComboBox ConditionCombo = ConditionCombosList[OperatorsCombosList.FindIndex(x => x == combo)];
-            ComboBox OperationOptionsCombo = PropertyOptionsComboList[OperatorsCombosList.FindIndex(x => x == combo)];
+            ComboBox ConditionCombo = ConditionCombosList[OperationCombosList.FindIndex(x => x == combo)];
+            ComboBox PropertyOptionsCombo = PropertyOptionsComboList[OperationCombosList.FindIndex(x => x == combo)];
             // Each operation gets its own condition list. Clearing also drops any old selection,
             // which raises conditionCombo_SelectedIndexChanged.
             ConditionCombo.Items.Clear();
@@ -867,35 +867,35 @@ namespace DragonflyFileSorter
             {
                 case Operation.FileName:
                     addStringComboConditions(ConditionCombo);
-                    OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                    PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     break;
 
                 case Operation.FileSize:
                     addMathematicalComboConditions(ConditionCombo);
                     // The unit combo's visibility is not set here;
                     // conditionCombo_SelectedIndexChanged shows it for FileSize rows.
-                    addPropertyOptionsSize(OperationOptionsCombo);
+                    addPropertyOptionsSize(PropertyOptionsCombo);
                     break;
 
                 case Operation.FileExtension:
                     addStringComboConditions(ConditionCombo);
-                    OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                    PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     break;
 
                 case Operation.DateCreated:
                     addDateComboConditions(ConditionCombo);
-                    OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                    PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     break;
 
                 case Operation.DateModified:
                     addDateComboConditions(ConditionCombo);
-                    OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                    PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     break;
                 case Operation.Mp3Album:
                     if (wnd.Registered)
                     {
                         addStringComboConditions(ConditionCombo);
-                        OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                        PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     }
                     else
                     {
@@ -912,7 +912,7 @@ namespace DragonflyFileSorter
                     if (wnd.Registered)
                     {
                         addStringComboConditions(ConditionCombo);
-                        OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                        PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     }
                     else
                     {
@@ -925,7 +925,7 @@ namespace DragonflyFileSorter
                     if (wnd.Registered)
                     {
                         addMathematicalComboConditions(ConditionCombo);
-                        OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                        PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     }
                     else
                     {
@@ -938,7 +938,7 @@ namespace DragonflyFileSorter
                     if (wnd.Registered)
                     {
                         addStringComboConditions(ConditionCombo);
-                        OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                        PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     }
                     else
                     {
@@ -951,7 +951,7 @@ namespace DragonflyFileSorter
                     if (wnd.Registered)
                     {
                         addMathematicalComboConditions(ConditionCombo);
-                        OperationOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
+                        PropertyOptionsCombo.Visibility = System.Windows.Visibility.Hidden;
                     }
                     else
                     {
@@ -1074,17 +1074,17 @@ namespace DragonflyFileSorter
 
 
             //capture all of the rules
-            for (int i = 0; i < OperatorsCombosList.Count; i++)
+            for (int i = 0; i < OperationCombosList.Count; i++)
             {
                 //Capture all the fields and associate them with a rule class
 
-                if (ConditionCombosList[i].SelectedItem != null && OperatorsCombosList[i].SelectedItem != null)
+                if (ConditionCombosList[i].SelectedItem != null && OperationCombosList[i].SelectedItem != null)
                 {
                     // Rows missing an operation, a condition or a value are dropped silently
                     // rather than failing the save.
                     if (PropertyTextBoxList[i].Text != string.Empty)
                     {
-                        KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)OperatorsCombosList[i].SelectedItem;
+                        KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)OperationCombosList[i].SelectedItem;
                         Operation op = (Operation)Enum.Parse(typeof(Operation), keyValuePair.Key);
 
                         keyValuePair = (KeyValuePair<string, string>)ConditionCombosList[i].SelectedItem;
@@ -1145,7 +1145,7 @@ namespace DragonflyFileSorter
                                 // 1099511627776 = 9223370937343148032, just under Int64.MaxValue.
                                 case PropertyOptions.tb:
                                     if (Int64.Parse(property) > (Int64.MaxValue / 1099511627776)) //8,388,607
-                                        property = Convert.ToString(8388607);
+                                        property = Convert.ToString(Int64.MaxValue / 1099511627776);
                                     property = Convert.ToString(Int64.Parse(property) * 1099511627776);
                                     break;
                             }
@@ -1176,7 +1176,7 @@ namespace DragonflyFileSorter
                 {
                     // Delete, Recycle and DeleteContaining need no destination, so they are kept
                     // even with an empty box; every other action is dropped when its box is empty.
-                    if (DestinationComboList[i].Text != string.Empty || action == Action.Delete || action == Action.Recycle || action == Action.DeleteContaining)
+                    if (DestinationTextBoxList[i].Text != string.Empty || action == Action.Delete || action == Action.Recycle || action == Action.DeleteContaining)
                     {
                         DestinationRule destinationrule = new DestinationRule
                         {
@@ -1186,7 +1186,7 @@ namespace DragonflyFileSorter
                         // still holds text from an earlier action.
                         if (action != Action.Delete && action != Action.Recycle && action != Action.DeleteContaining)
                         {
-                            destinationrule.Destination = DestinationComboList[i].Text;
+                            destinationrule.Destination = DestinationTextBoxList[i].Text;
                         }
                         ruleSet.DestinationRules.Add(destinationrule);
                     }
@@ -1194,13 +1194,13 @@ namespace DragonflyFileSorter
             }
 
             //Capture folders and if we should include sub diredtories or not
-            for (int i = 0; i < SourceFolderComboList.Count; i++)
+            for (int i = 0; i < SourceFolderTextBoxList.Count; i++)
             {
-                if (SourceFolderComboList[i].Text != null && SourceFolderComboList[i].Text != string.Empty)
+                if (SourceFolderTextBoxList[i].Text != null && SourceFolderTextBoxList[i].Text != string.Empty)
                 {
                     FolderRule folderRule = new FolderRule
                     {
-                        Folder = SourceFolderComboList[i].Text,
+                        Folder = SourceFolderTextBoxList[i].Text,
                         Enabled = true,
                         SubDirectory = (bool)SubFolderCheckBoxList[i].IsChecked
                     };
@@ -1309,13 +1309,13 @@ namespace DragonflyFileSorter
         {
             // The new row's index is the current Count, which is the same in all four folder
             // lists.
-            createControl(SourceFolderComboList.Count, ControlType.SourceFolderTextBox);
+            createControl(SourceFolderTextBoxList.Count, ControlType.SourceFolderTextBox);
             createControl(RemoveFolderButtonList.Count, ControlType.RemoveFolderButton);
             createControl(SourceBrowseButtonList.Count, ControlType.SourceBrowseButton);
             createControl(SubFolderCheckBoxList.Count, ControlType.SubFolderCheckbox);
 
             //Resize Items back so they are in the correct places
-            if (SourceFolderComboList.Count > 2)
+            if (SourceFolderTextBoxList.Count > 2)
             {
                 // The third and later folder rows grow the grid and push the conditions and
                 // actions grids down by 30, as in the constructor.
@@ -1335,13 +1335,13 @@ namespace DragonflyFileSorter
         {
             // Count + 1 because condition rows start below the heading row. All five lists have
             // the same Count, so the new row lands after the last.
-            createControl(OperatorsCombosList.Count + 1, ControlType.OperationCombo);
-            createControl(ConditionCombosList.Count + 1, ControlType.CondtionCombo);
+            createControl(OperationCombosList.Count + 1, ControlType.OperationCombo);
+            createControl(ConditionCombosList.Count + 1, ControlType.ConditionCombo);
             createControl(PropertyTextBoxList.Count + 1, ControlType.PropertyText);
             createControl(PropertyOptionsComboList.Count + 1, ControlType.PropertyOptionsCombo);
             createControl(RemoveItemButtonList.Count + 1, ControlType.RemoveItemButton);
             //Resize Items back so they are in the correct places
-            if (OperatorsCombosList.Count > 4)
+            if (OperationCombosList.Count > 4)
             {
                 // The fifth and later condition rows grow the grid by 30 and push the actions grid
                 // down.
@@ -1360,12 +1360,12 @@ namespace DragonflyFileSorter
         private void btnAddDestination_click(object sender, RoutedEventArgs e)
         {
             createControl(ActionCombosList.Count, ControlType.ActionCombo);
-            createControl(DestinationComboList.Count, ControlType.DestinationTextBox);
+            createControl(DestinationTextBoxList.Count, ControlType.DestinationTextBox);
             createControl(RemoveDestinationButtonList.Count, ControlType.RemoveDestinationButton);
             createControl(DestinationBrowseButtonList.Count, ControlType.DestinationBrowseButton);
             createControl(AdvancedDestinationButtonList.Count, ControlType.AdvancedDestinationButton);
             //Resize Items back so they are in the correct places
-            if (DestinationComboList.Count > 2)
+            if (DestinationTextBoxList.Count > 2)
             {
                 // The third and later action rows grow the grid by 30.
                 destinationsGrid.Height = destinationsGrid.Height + 30;
@@ -1388,7 +1388,7 @@ namespace DragonflyFileSorter
                 return false;
             }
 
-            foreach (TextBox textbox in SourceFolderComboList)
+            foreach (TextBox textbox in SourceFolderTextBoxList)
             {
                 // Every folder row must name an existing directory. An empty row fails too,
                 // because Directory.Exists returns false for an empty path.
@@ -1402,7 +1402,7 @@ namespace DragonflyFileSorter
             //Validate all Mathematical and date fields before saving
             foreach(TextBox textbox in PropertyTextBoxList)
             {
-                ComboBox operationCombo = OperatorsCombosList[PropertyTextBoxList.FindIndex(x => x == textbox)];
+                ComboBox operationCombo = OperationCombosList[PropertyTextBoxList.FindIndex(x => x == textbox)];
                 if (operationCombo.SelectedItem != null)
                 {
                     KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)operationCombo.SelectedItem;
@@ -1440,7 +1440,7 @@ namespace DragonflyFileSorter
                         DateTime.TryParse(textbox.Text, out resultDate);
 
                         //Blank date means it's not a valid date, use the same handling as above check
-                        if (resultDate == Convert.ToDateTime("01/01/0001 00:00:00"))
+                        if (resultDate == DateTime.MinValue)
                         {
                             if (!textbox.Text.ToLower().Contains("days ago"))
                             {
@@ -1453,9 +1453,9 @@ namespace DragonflyFileSorter
             }
 
             //If Action is Move or Copy Validate destination is a valid file path
-            foreach (TextBox textbox in DestinationComboList)
+            foreach (TextBox textbox in DestinationTextBoxList)
             {
-                ComboBox actionCombo = ActionCombosList[DestinationComboList.FindIndex(x => x == textbox)];
+                ComboBox actionCombo = ActionCombosList[DestinationTextBoxList.FindIndex(x => x == textbox)];
                 if (actionCombo.SelectedItem != null)
                 {
                     KeyValuePair<string, string> keyValuePair = (KeyValuePair<string, string>)actionCombo.SelectedItem;
