@@ -25,7 +25,7 @@ namespace DragonflyFileSorter
             {
                 // Each placeholder type is evaluated once and every occurrence of it gets that
                 // same value, so the increment placeholders advance only once per call.
-                foreach (AdvancedFunctions function in (AdvancedFunctions[])Enum.GetValues(typeof(AdvancedFunctions)))
+                foreach (AdvancedFunctions function in Enum.GetValues(typeof(AdvancedFunctions)))
                 {
                     if (destinationPath.Contains(EnumHelper.GetStringValue(function)))
                     {
@@ -167,21 +167,15 @@ namespace DragonflyFileSorter
                     }
                 case AdvancedFunctions.Day:
                     {
-                        int day = DateTime.Now.Day;
-
-                        return day.ToString();
+                        return DateTime.Now.Day.ToString();
                     }
                 case AdvancedFunctions.Month:
                     {
-                        int month = DateTime.Now.Month;
-
-                        return month.ToString();
+                        return DateTime.Now.Month.ToString();
                     }
                 case AdvancedFunctions.Year:
                     {
-                        int year = DateTime.Now.Year;
-
-                        return year.ToString();
+                        return DateTime.Now.Year.ToString();
                     }
                 case AdvancedFunctions.Time:
                     {
@@ -190,41 +184,29 @@ namespace DragonflyFileSorter
                     }
                 case AdvancedFunctions.FileExtension:
                     {
-                        string fileExtension = Path.GetExtension(filePath);
-
-                        return fileExtension;
+                        return Path.GetExtension(filePath);
                     }
                 case AdvancedFunctions.FileName:
                     {
-                        string fileName = Path.GetFileNameWithoutExtension(filePath);
-
-                        return fileName;
+                        return Path.GetFileNameWithoutExtension(filePath);
                     }
                 case AdvancedFunctions.N:
                     {
-                        string fileName = Path.GetFileNameWithoutExtension(filePath).Substring(properties, 1);
-
-                        return fileName;
+                        return Path.GetFileNameWithoutExtension(filePath).Substring(properties, 1);
                     }
                 case AdvancedFunctions.FolderPath:
                     {
-                        string folderPath = Path.GetDirectoryName(filePath);
-
-                        return folderPath;
+                        return Path.GetDirectoryName(filePath);
                     }
                 case AdvancedFunctions.FolderName:
                     {
-                        string folderName = Path.GetFileName(Path.GetDirectoryName(filePath));
-
-                        return folderName;
+                        return Path.GetFileName(Path.GetDirectoryName(filePath));
                     }
                 case AdvancedFunctions.FileCount:
                     {
                         // Counts the files directly in the same folder as the file, including the
                         // file itself.
-                        int fileCount = Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(filePath)), "*", SearchOption.TopDirectoryOnly).Select(file => file).Count();
-
-                        return fileCount.ToString();
+                        return Directory.EnumerateFiles(Path.GetDirectoryName(Path.GetFullPath(filePath)), "*", SearchOption.TopDirectoryOnly).Count().ToString();
                     }
                 case AdvancedFunctions.mp3Artist:
                     {
@@ -265,7 +247,7 @@ namespace DragonflyFileSorter
                             return ":Error: mp3 Album could not be found for this file";
                         }
                     }
-                case AdvancedFunctions.mp3Tile:
+                case AdvancedFunctions.mp3Title:
                     {
                         if (mp3File != null)
                         {

@@ -69,13 +69,9 @@ namespace DragonflyFileSorter
         [Description("Mp3 Album")]
         [StringValue("@mp3Album")]
         mp3Album,
-        /// <summary>
-        /// The member name differs from the token text. Code that finds this entry by name must use
-        /// mp3Tile as it stands.
-        /// </summary>
         [Description("Mp3 Title")]
         [StringValue("@mp3Title")]
-        mp3Tile,
+        mp3Title,
         [StringValue("@mp3Track")]
         [Description("Mp3 Track Number")]
         mp3Track,

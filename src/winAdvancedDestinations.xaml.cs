@@ -75,26 +75,26 @@ namespace DragonflyFileSorter
             OpenFileDialog diag = new OpenFileDialog();
             diag.ShowDialog();
 
-            // If the return type is numeric it won't create any dirs
-            long iRetVal = 0;
+            // The example's rule increment counts from 0 and is not kept
+            long ruleIncrement = 0;
 
             if (diag.FileName != string.Empty)
             {
                 CustomExampleFileTextBox.Text = diag.FileName;
 
                 // Live updating example
-                customPreviewText.Text = AdvancedDestinations.ReplaceAdvancedDestinations(CustomDestinationText.Text, diag.FileName, ref iRetVal, wnd);
+                customPreviewText.Text = AdvancedDestinations.ReplaceAdvancedDestinations(CustomDestinationText.Text, diag.FileName, ref ruleIncrement, wnd);
             }
         }
 
         private void TextBox_TextChanged(object sender, System.Windows.Controls.TextChangedEventArgs e)
         {
-            long iRetVal = 0;
+            long ruleIncrement = 0;
 
             // Live updating example
             if (CustomExampleFileTextBox.Text != string.Empty)
             {
-                customPreviewText.Text = AdvancedDestinations.ReplaceAdvancedDestinations(CustomDestinationText.Text, CustomExampleFileTextBox.Text, ref iRetVal, wnd);
+                customPreviewText.Text = AdvancedDestinations.ReplaceAdvancedDestinations(CustomDestinationText.Text, CustomExampleFileTextBox.Text, ref ruleIncrement, wnd);
             }
         }
 
@@ -104,8 +104,8 @@ namespace DragonflyFileSorter
 
             PredefinedAdvancedFunctions function = (PredefinedAdvancedFunctions)Enum.Parse(typeof(PredefinedAdvancedFunctions), item.Key);
 
-            // If the return type is numeric it won't create any dirs
-            long iRetVal = 0;
+            // The example's rule increment counts from 0 and is not kept
+            long ruleIncrement = 0;
 
             // Populate the textbox based on the selection
             PredefinedDestinationTextBox.Text = EnumHelper.GetStringValue(function);
@@ -113,7 +113,7 @@ namespace DragonflyFileSorter
             if (PredefinedFileName.Text != string.Empty)
             {
                 // Show a live example
-                PredefinedPreview.Text = AdvancedDestinations.ReplaceAdvancedDestinations(PredefinedDestinationTextBox.Text, PredefinedFileName.Text, ref iRetVal, wnd);
+                PredefinedPreview.Text = AdvancedDestinations.ReplaceAdvancedDestinations(PredefinedDestinationTextBox.Text, PredefinedFileName.Text, ref ruleIncrement, wnd);
             }
 
         }
@@ -124,15 +124,15 @@ namespace DragonflyFileSorter
             diag.ShowDialog();
 
 
-            // If the return type is numeric it won't create any dirs
-            long iRetVal = 0;
+            // The example's rule increment counts from 0 and is not kept
+            long ruleIncrement = 0;
 
             if (diag.FileName != string.Empty)
             {
                 PredefinedFileName.Text = diag.FileName;
 
                 // Live updating example
-                PredefinedPreview.Text = AdvancedDestinations.ReplaceAdvancedDestinations(PredefinedDestinationTextBox.Text, diag.FileName, ref iRetVal, wnd);
+                PredefinedPreview.Text = AdvancedDestinations.ReplaceAdvancedDestinations(PredefinedDestinationTextBox.Text, diag.FileName, ref ruleIncrement, wnd);
             }
         }
 

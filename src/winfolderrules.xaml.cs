@@ -37,7 +37,7 @@ namespace DragonflyFileSorter
             combo.DisplayMemberPath = "Value";
 
             // One entry per Action enum member, in the order Enum.GetValues returns them.
-            foreach (DragonflyFileSorter.Action action in (DragonflyFileSorter.Action[])Enum.GetValues(typeof(DragonflyFileSorter.Action)))
+            foreach (DragonflyFileSorter.Action action in Enum.GetValues(typeof(DragonflyFileSorter.Action)))
             {
                 combo.Items.Add(EnumHelper.GetEnumKeyValuePair(action));
             }
