@@ -104,7 +104,7 @@ namespace DragonflyFileSorter
             }
 
             var folderNameSplit = folderName.Split('\\');
-            var folder = folderNameSplit[folderName.Split('\\').Length - 1];
+            var folder = folderNameSplit[folderNameSplit.Length - 1];
 
             folderName = folderName.Replace(folder, removeIllegalFileCharacters(folder));
 
@@ -147,23 +147,17 @@ namespace DragonflyFileSorter
 
                 case AdvancedFunctions.Today:
                     {
-                        DateTime dt = DateTime.Now;
-
                         // ToShortDateString depends on culture, and slashes are replaced so the
                         // result can be used as a folder name.
-                        return dt.ToShortDateString().Replace("/", "-");
+                        return DateTime.Now.ToShortDateString().Replace("/", "-");
                     }
                 case AdvancedFunctions.Yesterday:
                     {
-                        DateTime dt = DateTime.Now;
-                        dt = dt.AddDays(-1);
-                        return dt.ToShortDateString().Replace("/", "-");
+                        return DateTime.Now.AddDays(-1).ToShortDateString().Replace("/", "-");
                     }
                 case AdvancedFunctions.Tomorrow:
                     {
-                        DateTime dt = DateTime.Now;
-                        dt = dt.AddDays(1);
-                        return dt.ToShortDateString().Replace("/", "-");
+                        return DateTime.Now.AddDays(1).ToShortDateString().Replace("/", "-");
                     }
                 case AdvancedFunctions.Day:
                     {

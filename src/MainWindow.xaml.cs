@@ -337,7 +337,7 @@ namespace DragonflyFileSorter
             // to the numbers 1 to 99. The stored Interval is that number, not the index, so
             // LoadSettings subtracts one to get the index back.
             Settings.Interval = System.Convert.ToInt64(scheduledTimeCombo.SelectionBoxItem);
-            Settings.TimePeriod = System.Convert.ToInt32(scheduledTimeIntervalCombo.SelectedIndex);
+            Settings.TimePeriod = scheduledTimeIntervalCombo.SelectedIndex;
             // DateTime.Parse reads the picker text with the current culture, the same culture
             // ToShortDateString used in LoadSettings, so the round trip holds only while the
             // culture is unchanged. An empty picker text makes Parse throw before anything is

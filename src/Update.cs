@@ -24,9 +24,7 @@ namespace DragonflyFileSorter
                 using (Stream stream = wc.OpenRead("http://vendor.example/softwareUpdates/DragonflyVersion.txt"))
                 using (StreamReader sr = new StreamReader(stream))
                 {
-                    var line = sr.ReadToEnd();
-
-                    return decimal.Parse(line, CultureInfo.InvariantCulture);
+                    return decimal.Parse(sr.ReadToEnd(), CultureInfo.InvariantCulture);
                 }
             }
             catch (Exception)
